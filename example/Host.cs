@@ -8,10 +8,12 @@ using UnityEngine;
 
 public static class Host
 {
-	/// <summary>Starts the game as Unity does, at scene Init, printing "scene NAME" at each load.</summary>
-	public static void Start()
+	/// <summary>Starts the game as Unity does, at scene Init, on a screen of that size, printing "scene NAME" at each load.</summary>
+	public static void Start(int width = 480, int height = 800)
 	{
 		Player.Reset();
+		Screen.width = width;
+		Screen.height = height;
 		Scenes.Register();
 		Player.onLoad = name => Console.WriteLine("scene " + name);
 		Player.Boot("Init");
