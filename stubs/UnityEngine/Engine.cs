@@ -151,13 +151,13 @@ namespace UnityEngine
 
 		/// <summary>Host side: holds or releases a key.</summary>
 		public static void SetKey(KeyCode key, bool held) { if (held) keys.Add(key); else keys.Remove(key); }
-		/// <summary>Host side: the pointer this frame, in screen pixels from the top left. On Android it is a touch, which also counts as the mouse.</summary>
+		/// <summary>Host side: the pointer this frame, in screen pixels from the top left. On Android it is a touch (Stationary while held still), which also counts as the mouse.</summary>
 		public static void SetPointer(bool down, float x, float yFromTop)
 		{
 			Vector2 p = new Vector2(x, Screen.height - yFromTop);
 			if (Application.platform == RuntimePlatform.Android && (down || prevMouse)) {
 				Touch t = new Touch();
-				t.phase = down ? (prevMouse ? TouchPhase.Moved : TouchPhase.Began) : TouchPhase.Ended;
+				t.phase = !down ? TouchPhase.Ended : !prevMouse ? TouchPhase.Began : (p - lastPoint).magnitude > 0f ? TouchPhase.Moved : TouchPhase.Stationary;
 				t.position = p;
 				t.deltaPosition = t.phase == TouchPhase.Began ? Vector2.zero : p - lastPoint;
 				touchList.Clear();
