@@ -44,10 +44,9 @@ public class csInput : MonoBehaviour {
 	}
 	
 	bool IsSwipe(int tAng, int angW) {
-		// Adding 360 to both sides leaves the test unchanged; the window is tAng ± angW/2, e.g.
-		// right accepts -64..64, but movA is 0..359, so its negative half never matches. mLock
-		// allows one swipe per touch.
-		if( movF && mLock == false && movA + 360 > tAng + 360 - angW / 2 && movA + 360 < tAng + 360 + angW / 2 ) {
+		// Turning movA so that tAng sits at 180 keeps the window tAng ± angW/2 clear of the 0/360
+		// wrap, e.g. right accepts 296..359 as well as 0..64. mLock allows one swipe per touch.
+		if( movF && mLock == false && ClampAngle(movA - tAng + 180) > 180 - angW / 2 && ClampAngle(movA - tAng + 180) < 180 + angW / 2 ) {
 			movF = false;
 			mLock = true;
 			return true;
