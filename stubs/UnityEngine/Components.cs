@@ -126,13 +126,16 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		/// <summary>Answers a straight-down ray against the boxes of the layers in the mask.</summary>
+		/// <summary>Answers a straight-down ray against the boxes of the layers in the mask. Boxes count a
+		/// little wider (skin), so that a ray on the seam of two turned boxes, whose rounded bounds leave
+		/// a hair's gap, still hits.</summary>
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask)
 		{
+			const float skin = 0.001f;
 			foreach (BoxCollider b in BoxCollider.All()) {
 				if ((layerMask & (1 << b.gameObject.layer)) == 0) continue;
 				b.Bounds(out Vector3 min, out Vector3 max);
-				if (origin.x >= min.x && origin.x <= max.x && origin.z >= min.z && origin.z <= max.z
+				if (origin.x >= min.x - skin && origin.x <= max.x + skin && origin.z >= min.z - skin && origin.z <= max.z + skin
 					&& max.y >= origin.y - distance && min.y <= origin.y + 0.001f) return true;
 			}
 			return false;
