@@ -39,8 +39,10 @@ public class csCoin : MonoBehaviour
 		}else{
 			csGame.me.setSE(csGame.me.seCoin);
 
-			// Screen y is flipped against an 800-pixel height for the cockpit effect.
-			Vector3 pos = csCamera.cam.WorldToScreenPoint(transform.position);
+			// The screen point is turned into layout units, as input is, and y is then flipped against
+			// the 800-unit layout height for the cockpit effect.
+			Vector2 pos = csCamera.cam.WorldToScreenPoint(transform.position);
+			csCmn.ConvInputGUI( ref pos );
 			csCockpit.SetCoinEff( id, new Vector2(pos.x,800-pos.y) );
 
 			csCmn.AddScore(score);
