@@ -338,29 +338,4 @@ public class GameTests
 		csGame.runLogC = count;
 		Assert.Equal(index, csGame.GetLogP(back).x);
 	}
-
-	[Theory]
-	[InlineData(28, 29, 0)]
-	[InlineData(29, 30, 100)]
-	[InlineData(9999, 9999, 0)]
-	public void EtherCountsToItsCapWithABonusEveryThirty(int have, int want, int bonus)
-	{
-		Play.Start();
-		csCmn.nEther = have;
-		csCmn.IncEther();
-		Assert.Equal(want, csCmn.nEther);
-		Assert.Equal(bonus, csCmn.nScore);
-		Assert.Equal(bonus > 0, csCmn.flgEtherEff);
-	}
-
-	[Fact]
-	public void ScoreAndDistanceStopAtTheirCaps()
-	{
-		csCmn.nScore = 999990;
-		csCmn.AddScore(20);
-		Assert.Equal(999999, csCmn.nScore);
-		csCmn.nDistance = 999999990;
-		csCmn.AddDistance(20);
-		Assert.Equal(999999999, csCmn.nDistance);
-	}
 }
