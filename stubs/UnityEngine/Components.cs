@@ -42,7 +42,6 @@ namespace UnityEngine
 	public sealed class ControllerColliderHit
 	{
 		public Collider collider;
-		public Vector3 point;
 	}
 
 	/// <summary>An upright capsule, handled as the box around it.</summary>
@@ -108,7 +107,7 @@ namespace UnityEngine
 			}
 			transform.position = to;
 			foreach (BoxCollider b in hits)
-				Player.Send(gameObject, "OnControllerColliderHit", new ControllerColliderHit { collider = b, point = to });
+				Player.Send(gameObject, "OnControllerColliderHit", new ControllerColliderHit { collider = b });
 			Extent(to, out min, out max);
 			HashSet<Collider> now = new HashSet<Collider>();
 			foreach (BoxCollider b in BoxCollider.All()) {

@@ -61,7 +61,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -229,7 +228,7 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform parent_;
 		internal List<Transform> children = new List<Transform>();
@@ -263,8 +262,6 @@ namespace UnityEngine
 			foreach (Transform c in children.ToArray())
 				foreach (Transform t in c.Walk()) yield return t;
 		}
-		public IEnumerator GetEnumerator() { return children.GetEnumerator(); }
-		public int childCount { get { return children.Count; } }
 
 		public Matrix4x4 localToWorldMatrix
 		{
@@ -284,16 +281,7 @@ namespace UnityEngine
 			get { return parent_ == null ? localRotation : parent_.rotation * localRotation; }
 			set { localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value; }
 		}
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
 		/// <summary>Moves along this object's own axes.</summary>
 		public void Translate(Vector3 v) { position = position + rotation * v; }
