@@ -28,10 +28,8 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			GameObject src = original as GameObject ?? ((Component)original).gameObject;
-			GameObject copy = src.CloneTree(null);
-			Player.AddTree(copy, true);
-			return original is GameObject ? copy : (Object)copy.components[src.components.IndexOf((Component)original)];
+			Transform t = (original as GameObject ?? ((Component)original).gameObject).transform;
+			return Instantiate(original, t.localPosition, t.localRotation);
 		}
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
