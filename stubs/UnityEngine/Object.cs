@@ -53,7 +53,6 @@ namespace UnityEngine
 	{
 		internal List<Component> components = new List<Component>();
 		internal bool activeSelf = true;
-		internal bool isPrefab;
 		internal bool inScene;
 		internal bool keep;
 		public string tag = "Untagged";
