@@ -241,14 +241,19 @@ public class csTitle : MonoBehaviour
 				WWW www = new WWW("file://" + strLocalNewsImagePath);
 				yield return www;
 
-				if (www == null || !string.IsNullOrEmpty(www.error) || www.texture == null)
+				Texture2D tex = null;
+				if (www == null || !string.IsNullOrEmpty(www.error) || (tex = www.texture) == null)
 				{
 					hashNews = null;
 					csCmn.nNewsID = 0;
 				}
 				else
 				{
-					imgNews = www.texture;
+					if (imgNews != imgNoNews)
+					{
+						Destroy(imgNews);
+					}
+					imgNews = tex;
 				}
 				dlgCount = 0;
 			}
@@ -261,6 +266,7 @@ public class csTitle : MonoBehaviour
 					WWW www = new WWW(strNewsDomain + hashNews["image"]);
 					yield return www;
 
+					Texture2D tex = null;
 					if (www == null)
 					{
 						hashNews = null;
@@ -271,14 +277,14 @@ public class csTitle : MonoBehaviour
 						hashNews = null;
 						csCmn.nNewsID = 0;
 					}
-					else if (www.texture == null)
+					else if ((tex = www.texture) == null)
 					{
 						hashNews = null;
 						csCmn.nNewsID = 0;
 					}
 					else
 					{
-						imgNews = www.texture;
+						imgNews = tex;
 
 						FileStream fs = File.OpenWrite(strLocalNewsImagePath);
 						fs.Write(www.bytes, 0, www.bytes.Length);
