@@ -230,7 +230,7 @@ namespace UnityEngine
 				if (!s.loop && s.time >= s.length) {
 					s.playing = false;
 					s.time = 0f;
-					if (queued != null) { string q = queued; Play(q); }
+					if (queued != null) Play(queued);
 				}
 			}
 		}

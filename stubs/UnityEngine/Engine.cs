@@ -199,7 +199,6 @@ namespace UnityEngine
 		public string kind, name;
 		public Rect rect, texCoords;
 		public Color color;
-		public Matrix4x4 matrix;
 		public override string ToString() { return kind + " " + name + " " + rect; }
 	}
 
@@ -222,7 +221,7 @@ namespace UnityEngine
 		}
 		internal static void Record(string kind, string name, Rect rect, Rect uv)
 		{
-			calls.Add(new GUICall { kind = kind, name = name, rect = rect, texCoords = uv, color = color, matrix = matrix });
+			calls.Add(new GUICall { kind = kind, name = name, rect = rect, texCoords = uv, color = color });
 		}
 		static string NameOf(Texture t) { return t == null ? "-" : t.name; }
 

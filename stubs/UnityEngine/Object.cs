@@ -233,8 +233,6 @@ namespace UnityEngine
 		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
 
-		internal override Component Copy() { return (Component)MemberwiseClone(); }
-
 		public Transform parent
 		{
 			get { return parent_; }
