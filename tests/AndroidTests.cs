@@ -8,11 +8,7 @@ public class AndroidTests
 	// A run on Android with the how-to pages seen; its start demo is over 80 frames after the start tap.
 	static void Run(params string[] cmds)
 	{
-		Play.Start();
-		Play.Cmd("frames 3");
-		csCmn.lookTuto = true;
-		csCmn.Save();
-		Play.Start(dataPath: Play.DataPath);
+		Play.StartSaved(true);
 		Play.Cmd("android", "frames 60", "tap 240 427", "frames 90");
 		Play.Cmd(cmds);
 	}

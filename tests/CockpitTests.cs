@@ -9,14 +9,7 @@ public class CockpitTests
 {
 	static void Game(bool seen = true, bool sw = false)
 	{
-		Play.Start();
-		if (seen || sw) {
-			Play.Cmd("frames 5");
-			csCmn.lookTuto = seen;
-			csCmn.tutoSW = sw;
-			csCmn.Save();
-			Play.Start(dataPath: Play.DataPath);
-		}
+		Play.StartSaved(seen, sw);
 		Play.Cmd("frames 60", "tap 240 427", "frames 75");
 	}
 

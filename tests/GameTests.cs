@@ -12,11 +12,7 @@ public class GameTests
 	/// <summary>A run from a save that has seen the how-to pages, in its start demo.</summary>
 	static void Go(int w = 480, int h = 800)
 	{
-		Play.Start();
-		Play.Cmd("frames 3");
-		csCmn.lookTuto = true;
-		csCmn.Save();
-		Play.Start(w, h, Play.DataPath);
+		Play.StartSaved(true, false, w, h);
 		float k = w / 480f;
 		Play.Cmd("frames 60", "tap " + 240 * k + " " + ((h - 800 * k) / 2 + 427 * k), "frames 40");
 	}

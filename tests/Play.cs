@@ -34,6 +34,17 @@ public static class Play
 		Host.Start(width, height);
 	}
 
+	/// <summary>A new start from a save whose how-to flags are as given.</summary>
+	public static void StartSaved(bool lookTuto, bool tutoSW = false, int width = 480, int height = 800)
+	{
+		Start();
+		Cmd("frames 5");
+		csCmn.lookTuto = lookTuto;
+		csCmn.tutoSW = tutoSW;
+		csCmn.Save();
+		Start(width, height, DataPath);
+	}
+
 	public static void Cmd(params string[] lines) { foreach (string l in lines) Host.Command(l); }
 
 	/// <summary>A value from the host's state line.</summary>
