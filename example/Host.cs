@@ -32,42 +32,42 @@ public static class Host
 
 	public static void Command(string line)
 	{
-		string[] a = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-		if (a.Length == 0 || a[0].StartsWith("#")) return;
-		Func<int, float> f = i => float.Parse(a[i], CultureInfo.InvariantCulture);
-		switch (a[0]) {
+		string[] words = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#")) return;
+		Func<int, float> number = i => float.Parse(words[i], CultureInfo.InvariantCulture);
+		switch (words[0]) {
 		case "frames":
-			Frames((int)f(1));
+			Frames((int)number(1));
 			break;
 		case "key":
-			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), a[1]);
+			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1]);
 			Input.SetKey(key, true);
-			Frames((int)f(2));
+			Frames((int)number(2));
 			Input.SetKey(key, false);
 			Frames(1);
 			break;
 		case "tap":
-			Input.SetPointer(true, f(1), f(2));
+			Input.SetPointer(true, number(1), number(2));
 			Frames(1);
-			Input.SetPointer(false, f(1), f(2));
+			Input.SetPointer(false, number(1), number(2));
 			Frames(1);
 			break;
 		case "drag":
-			int n = Math.Max(1, (int)f(5));
-			Input.SetPointer(true, f(1), f(2));
+			int n = Math.Max(1, (int)number(5));
+			Input.SetPointer(true, number(1), number(2));
 			Frames(1);
 			for (int i = 1; i <= n; i++) {
-				Input.SetPointer(true, f(1) + (f(3) - f(1)) * i / n, f(2) + (f(4) - f(2)) * i / n);
+				Input.SetPointer(true, number(1) + (number(3) - number(1)) * i / n, number(2) + (number(4) - number(2)) * i / n);
 				Frames(1);
 			}
-			Input.SetPointer(false, f(3), f(4));
+			Input.SetPointer(false, number(3), number(4));
 			Frames(1);
 			break;
 		case "android":
 			Application.platform = RuntimePlatform.Android;
 			break;
 		case "tilt":
-			Input.gyro.attitude = Quaternion.Euler(0f, f(1), 0f);
+			Input.gyro.attitude = Quaternion.Euler(0f, number(1), 0f);
 			break;
 		case "background":
 			Player.ApplicationPause(true);

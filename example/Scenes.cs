@@ -187,26 +187,26 @@ public static class Scenes
 	/// <summary>Road pieces of kinds 0..7: boxes 1 deep with the top at y 0 in a 20x20 cell, road 4 wide.</summary>
 	static GameObject[] Pieces(string set)
 	{
-		GameObject[] p = new GameObject[8];
+		GameObject[] pieces = new GameObject[8];
 		for (int k = 0; k < 8; k++) {
 			GameObject go = Obj(set + "_" + k, null, 0, 0, 0);
 			go.layer = 8;
 			go.AddComponent<csFldChip>();
 			Obj("model", go, 0, 0, 0).AddComponent<MeshRenderer>().enabled = false;
-			bool s = k == 2 || k == 4 || k == 6, w = k == 2 || k == 3, n = k == 3 || k == 5, e = k == 4 || k == 5;
+			bool south = k == 2 || k == 4 || k == 6, west = k == 2 || k == 3, north = k == 3 || k == 5, east = k == 4 || k == 5;
 			if (k == 0 || k == 7) Box(go, 0, -0.5f, 0, 4, 1, 20, false);
 			if (k == 1) {
 				Box(go, 0, -0.5f, -7, 4, 1, 6, false);
 				Box(go, 0, -0.5f, 7, 4, 1, 6, false);
 				Box(go, 0, -12.5f, 0, 4, 1, 8, false);
 			}
-			if (s) Box(go, 0, -0.5f, -4, 4, 1, 12, false);
-			if (n) Box(go, 0, -0.5f, 4, 4, 1, 12, false);
-			if (w) Box(go, -4, -0.5f, 0, 12, 1, 4, false);
-			if (e) Box(go, 4, -0.5f, 0, 12, 1, 4, false);
+			if (south) Box(go, 0, -0.5f, -4, 4, 1, 12, false);
+			if (north) Box(go, 0, -0.5f, 4, 4, 1, 12, false);
+			if (west) Box(go, -4, -0.5f, 0, 12, 1, 4, false);
+			if (east) Box(go, 4, -0.5f, 0, 12, 1, 4, false);
 			if (k == 6) Box(go, 0, -0.5f, 0, 20, 1, 4, false);
-			p[k] = Player.Prefab(go);
+			pieces[k] = Player.Prefab(go);
 		}
-		return p;
+		return pieces;
 	}
 }
