@@ -13,8 +13,7 @@ public class CockpitTests
 		Play.Cmd("frames 60", "tap 240 427", "frames 75");
 	}
 
-	static string S(string k) { return Play.State(k); }
-	static float Y(string tex) { return Play.Drawn(tex)[0].rect.y; }
+	static float TopOf(string tex) { return Play.Drawn(tex)[0].rect.y; }
 	static string Saved() { return File.ReadAllText(Path.Combine(Play.DataPath, "PlayerPrefs.txt")); }
 	static void Frame(Action each) { Play.Cmd("frames 1"); each(); }
 
@@ -22,16 +21,16 @@ public class CockpitTests
 	public void HudShowsScoreAndEtherDigitsFlippingChangedOnesFillsTheTankAndPopsTheBoard()
 	{
 		Game();
-		var b = new HashSet<float>();
-		var s = new HashSet<float>();
+		var scoreBoardX = new HashSet<float>();
+		var etherBoardX = new HashSet<float>();
 		while (csCmn.nDistance < 101)
 			Frame(() => {
 				if (csCmn.nDistance == 70) while (csCmn.nEther < 35) csCmn.IncEther();
-				b.UnionWith(Play.Drawn("imgScoreBoardAnimB").Select(c => c.rect.x));
-				s.UnionWith(Play.Drawn("imgScoreBoardAnimS").Select(c => c.rect.x));
+				scoreBoardX.UnionWith(Play.Drawn("imgScoreBoardAnimB").Select(c => c.rect.x));
+				etherBoardX.UnionWith(Play.Drawn("imgScoreBoardAnimS").Select(c => c.rect.x));
 			});
-		Assert.Equal(new[] { 363f, 388f }, b.OrderBy(x => x));
-		Assert.Equal(new[] { 401f, 420f }, s.OrderBy(x => x));
+		Assert.Equal(new[] { 363f, 388f }, scoreBoardX.OrderBy(x => x));
+		Assert.Equal(new[] { 401f, 420f }, etherBoardX.OrderBy(x => x));
 		GUICall last = Play.Drawn("imgScrBNo").Last();
 		Assert.Equal(415f, last.rect.x);
 		Assert.Equal(csCmn.nScore % 10, (int)Math.Round(last.texCoords.x * 64 / 19));
@@ -78,29 +77,29 @@ public class CockpitTests
 	{
 		Game();
 		Play.Cmd("frames 30", "key P 1");
-		Assert.Equal("0", S("timeScale"));
+		Assert.Equal("0", Play.State("timeScale"));
 		Play.Cmd("key P 1", "tap 428 752", "frames 1");
-		Assert.Equal("True", S("pauseFlg"));
-		Assert.Equal("0", S("timeScale"));
-		Assert.True(Y("imgWin") < 0);
-		string d = S("nDistance");
+		Assert.Equal("True", Play.State("pauseFlg"));
+		Assert.Equal("0", Play.State("timeScale"));
+		Assert.True(TopOf("imgWin") < 0);
+		string distance = Play.State("nDistance");
 		Play.Cmd("frames 60");
-		Assert.Equal(96f, Y("imgWin"));
-		Assert.Equal(d.Length, Play.Drawn("imgNum").Count(c => c.rect.y == 272 && c.rect.x < 384));
+		Assert.Equal(96f, TopOf("imgWin"));
+		Assert.Equal(distance.Length, Play.Drawn("imgNum").Count(c => c.rect.y == 272 && c.rect.x < 384));
 		Assert.Single(Play.Drawn("imgNum"), c => c.rect.y == 302);
 		Play.Cmd("tap 232 472");
 		Assert.NotEmpty(Play.Drawn("imgLang_R"));
 		Play.Cmd("tap 339 434");
 		Assert.Empty(Play.Drawn("imgLang_R"));
 		Play.Cmd("tap 417 740");
-		Assert.Equal("False", S("pauseFlg"));
+		Assert.Equal("False", Play.State("pauseFlg"));
 		Play.Cmd("frames 100");
 		Assert.NotEmpty(Play.Drawn("imgCnt2"));
-		Assert.Equal(d, S("nDistance"));
+		Assert.Equal(distance, Play.State("nDistance"));
 		Play.Cmd("frames 90");
-		Assert.Equal("1", S("timeScale"));
+		Assert.Equal("1", Play.State("timeScale"));
 		Play.Cmd("frames 10");
-		Assert.NotEqual(d, S("nDistance"));
+		Assert.NotEqual(distance, Play.State("nDistance"));
 	}
 
 	[Theory]
@@ -112,7 +111,7 @@ public class CockpitTests
 		Play.Cmd("frames 30", "tap 428 752", "frames 60", "tap 232 " + y, "tap 151 434", "frames 40");
 		string[] loads = Play.Out.ToString().Split('\n').Where(l => l.StartsWith("scene ")).ToArray();
 		Assert.Equal(new[] { "scene Init", "scene " + scene }, loads.Skip(loads.Length - 2));
-		Assert.Equal("0", S("tPlayed"));
+		Assert.Equal("0", Play.State("tPlayed"));
 	}
 
 	[Theory]
@@ -122,12 +121,12 @@ public class CockpitTests
 	{
 		Game(seen);
 		Play.Cmd("frames 30", "background", "frames 1");
-		Assert.Equal(paused, S("pauseFlg"));
-		Assert.Equal("0", S("timeScale"));
+		Assert.Equal(paused, Play.State("pauseFlg"));
+		Assert.Equal("0", Play.State("timeScale"));
 		if (!seen) return;
-		Assert.Equal(96f, Y("imgWin"));
+		Assert.Equal(96f, TopOf("imgWin"));
 		Play.Cmd("tap 417 740");
-		Assert.Equal("False", S("pauseFlg"));
+		Assert.Equal("False", Play.State("pauseFlg"));
 	}
 
 	[Fact]
@@ -135,18 +134,18 @@ public class CockpitTests
 	{
 		Game();
 		while (!csCmn.dieFlg) Play.Cmd("frames 1");
-		string n = S("nScore"), d = S("nDistance"), e = S("nEther");
+		string score = Play.State("nScore"), distance = Play.State("nDistance"), ether = Play.State("nEther");
 		Play.Cmd("frames 1");
-		Assert.Equal("0", S("timeScale"));
-		Assert.True(Y("imgScore") < 160);
+		Assert.Equal("0", Play.State("timeScale"));
+		Assert.True(TopOf("imgScore") < 160);
 		Assert.NotEmpty(Play.Drawn("imgHighScore0"));
 		Play.Cmd("frames 60");
-		Assert.Equal(160f, Y("imgScore"));
+		Assert.Equal(160f, TopOf("imgScore"));
 		Assert.NotEmpty(Play.Drawn("imgHighScore1"));
 		Play.Cmd("tap 232 472", "frames 40");
-		Assert.Equal("Game", S("scene"));
-		Assert.Equal(new[] { "1", n, d, e, d, e }, new[] { "tPlayed", "hScore", "hDistance", "hEther", "tDistance", "tEther" }.Select(S));
-		Assert.Contains("hScore\ti\t" + n, Saved());
+		Assert.Equal("Game", Play.State("scene"));
+		Assert.Equal(new[] { "1", score, distance, ether, distance, ether }, new[] { "tPlayed", "hScore", "hDistance", "hEther", "tDistance", "tEther" }.Select(Play.State));
+		Assert.Contains("hScore\ti\t" + score, Saved());
 	}
 
 	[Fact]
@@ -162,8 +161,8 @@ public class CockpitTests
 		Assert.NotEmpty(Play.Drawn("imgScore"));
 		Assert.Empty(Play.Drawn("imgHighScore1"));
 		Play.Cmd("tap 232 570", "frames 40");
-		Assert.Equal("Title", S("scene"));
-		Assert.Equal(new[] { "999999", "999999", "999999999", "999999" }, new[] { "hScore", "tPlayed", "tDistance", "tEther" }.Select(S));
+		Assert.Equal("Title", Play.State("scene"));
+		Assert.Equal(new[] { "999999", "999999", "999999999", "999999" }, new[] { "hScore", "tPlayed", "tDistance", "tEther" }.Select(Play.State));
 	}
 
 	[Fact]
@@ -173,26 +172,26 @@ public class CockpitTests
 		Assert.NotEmpty(Play.Drawn("imgCtrl0"));
 		Play.Cmd("tap 386 658", "tap 386 658", "tap 97 658", "frames 60");
 		Assert.NotEmpty(Play.Drawn("imgCtrl1"));
-		Assert.Equal("0", S("timeScale"));
-		Assert.Equal("0", S("nDistance"));
+		Assert.Equal("0", Play.State("timeScale"));
+		Assert.Equal("0", Play.State("nDistance"));
 		Play.Cmd("tap 386 139", "frames 1");
 		Assert.Empty(Play.Drawn("imgCtrl1"));
 		var marks = new List<string> { "" };
-		Action<int> to = d => {
-			while (csCmn.nDistance < d && !csCmn.lookTuto && !csCmn.dieFlg)
+		Action<int> runTo = distance => {
+			while (csCmn.nDistance < distance && !csCmn.lookTuto && !csCmn.dieFlg)
 				Frame(() => {
 					string m = string.Join(",", GUI.calls.Where(c => c.name != null && c.name.StartsWith("imgTuto"))
 						.Select(c => int.Parse(c.name.Substring(7))).Select(n => n == 8 ? 8 : n % 4).Distinct());
 					if (m != marks.Last()) marks.Add(m);
 				});
 		};
-		foreach (var (d, key) in new[] { (131, "Right"), (230, "Left"), (326, "Up"), (425, "Down"), (529, "Right"), (628, "Up") }) {
-			to(d);
+		foreach (var (distance, key) in new[] { (131, "Right"), (230, "Left"), (326, "Up"), (425, "Down"), (529, "Right"), (628, "Up") }) {
+			runTo(distance);
 			Play.Cmd("key " + key + "Arrow 6");
 		}
-		to(9999);
+		runTo(9999);
 		Assert.Equal(new[] { "3", "2", "0", "1", "2,3", "8" }, marks.Where(m => m != ""));
-		Assert.Equal("True", S("lookTuto"));
+		Assert.Equal("True", Play.State("lookTuto"));
 		Assert.Contains("lookTuto\ti\t1", Saved());
 	}
 
@@ -203,6 +202,6 @@ public class CockpitTests
 	{
 		Game(true, sw);
 		Assert.Equal(open, Play.Drawn("imgCtrl0").Any());
-		Assert.Equal(open ? "0" : "1", S("timeScale"));
+		Assert.Equal(open ? "0" : "1", Play.State("timeScale"));
 	}
 }

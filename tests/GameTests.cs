@@ -6,7 +6,7 @@ using Xunit;
 
 public class GameTests
 {
-	static Transform P { get { return csGame.ply; } }
+	static Transform Lex { get { return csGame.ply; } }
 	static Transform Boss { get { return GameObject.Find("Boss").transform; } }
 
 	/// <summary>A run from a save that has seen the how-to pages, in its start demo.</summary>
@@ -23,7 +23,7 @@ public class GameTests
 		Assert.True(done());
 	}
 
-	static FieldInfo F(string name) { return typeof(csField).GetField(name, BindingFlags.NonPublic | BindingFlags.Static); }
+	static FieldInfo FieldStatic(string name) { return typeof(csField).GetField(name, BindingFlags.NonPublic | BindingFlags.Static); }
 
 	static void Lay(int x, int z, int kind, int ang)
 	{
@@ -34,8 +34,8 @@ public class GameTests
 	/// <summary>Puts a copy of the Field's own prefab on the road ahead.</summary>
 	static GameObject Put(string list, int i, float z)
 	{
-		GameObject[] a = (GameObject[])typeof(csField).GetField(list).GetValue(GameObject.Find("Field").GetComponent<csField>());
-		return (GameObject)Object.Instantiate(a[i], new Vector3(10, 0, z), Quaternion.identity);
+		GameObject[] prefabs = (GameObject[])typeof(csField).GetField(list).GetValue(GameObject.Find("Field").GetComponent<csField>());
+		return (GameObject)Object.Instantiate(prefabs[i], new Vector3(10, 0, z), Quaternion.identity);
 	}
 
 	static IEnumerable<GameObject> All(string prefix)
@@ -50,7 +50,7 @@ public class GameTests
 		Go();
 		Play.Cmd("key UpArrow 10");
 		Assert.True(csCmn.startDemo);
-		Assert.Equal(0f, P.position.y);
+		Assert.Equal(0f, Lex.position.y);
 		Assert.True(csCmn.nDistance > 0);
 		Until(() => !csCmn.startDemo);
 		Play.Cmd("frames 60");
@@ -71,16 +71,16 @@ public class GameTests
 		Go();
 		Until(() => !csCmn.startDemo);
 		Play.Cmd("key Z 20");
-		Assert.InRange(P.position.x, 9.1f, 9.4f);
+		Assert.InRange(Lex.position.x, 9.1f, 9.4f);
 		Play.Cmd("key X 25");
-		Assert.InRange(P.position.x, 10.6f, 10.9f);
+		Assert.InRange(Lex.position.x, 10.6f, 10.9f);
 		Play.Cmd("frames 10", "key UpArrow 2", "frames 15");
-		Assert.True(P.position.y > 1.5f);
+		Assert.True(Lex.position.y > 1.5f);
 		Play.Cmd("frames 30");
-		Assert.Equal(0f, P.position.y, 3);
+		Assert.Equal(0f, Lex.position.y, 3);
 		Animation act = GameObject.Find("lex_run").animation;
 		Assert.True(act.IsPlaying("run"));
-		CharacterController cc = P.GetComponent<CharacterController>();
+		CharacterController cc = Lex.GetComponent<CharacterController>();
 		Play.Cmd("key DownArrow 2", "frames 30");
 		Assert.Equal(0.2f, cc.center.y);
 		Assert.True(act.IsPlaying("rolling"));
@@ -93,19 +93,19 @@ public class GameTests
 	public void TheSeededCourseIsRunThroughCornersHurdlesAndAGap()
 	{
 		Go();
-		Until(() => P.position.z > 100);
+		Until(() => Lex.position.z > 100);
 		Play.Cmd("key RightArrow 30");
-		Until(() => P.position.x > 40);
+		Until(() => Lex.position.x > 40);
 		Play.Cmd("key LeftArrow 30");
-		Until(() => P.position.z > 147);
+		Until(() => Lex.position.z > 147);
 		Play.Cmd("key UpArrow 2");
-		Until(() => P.position.z > 163);
+		Until(() => Lex.position.z > 163);
 		Play.Cmd("key UpArrow 8");
-		Until(() => P.position.z > 180);
+		Until(() => Lex.position.z > 180);
 		Play.Cmd("key LeftArrow 30");
-		Until(() => P.position.x < -6.5f || csCmn.dieFlg);
+		Until(() => Lex.position.x < -6.5f || csCmn.dieFlg);
 		Play.Cmd("key UpArrow 2");
-		Until(() => P.position.x < -15 || csCmn.dieFlg);
+		Until(() => Lex.position.x < -15 || csCmn.dieFlg);
 		Assert.False(csCmn.dieFlg);
 		Assert.Equal(0, csGame.downCnt);
 		Assert.Equal(270, csGame.runWay);
@@ -119,12 +119,12 @@ public class GameTests
 		Go();
 		Lay(0, 5, 6, 0);
 		Lay(-1, 5, 0, 270);
-		Until(() => P.position.z > 100);
+		Until(() => Lex.position.z > 100);
 		Play.Cmd("key " + key + " 30");
 		Assert.Equal(way, csGame.runWay);
 		Play.Cmd("frames 80");
 		Assert.False(csCmn.dieFlg);
-		Assert.True(Mathf.Abs(P.position.x - 10) > 32 && P.position.y > -0.1f);
+		Assert.True(Mathf.Abs(Lex.position.x - 10) > 32 && Lex.position.y > -0.1f);
 	}
 
 	[Fact]
@@ -132,17 +132,17 @@ public class GameTests
 	{
 		Go();
 		csGame.runDis = 600;
-		F("chipNum").SetValue(null, 25);
+		FieldStatic("chipNum").SetValue(null, 25);
 		csField.MakeMapCip(new Vector3(10, 0, 50), 0);
-		Until(() => P.position.z > 72);
+		Until(() => Lex.position.z > 72);
 		Assert.Contains(All("stg1_7"), g => g.transform.position.z == 90);
 		Assert.NotEmpty(All("stg2_"));
 		foreach (GameObject g in All("stg")) {
-			float ahead = g.transform.position.z - P.position.z;
+			float ahead = g.transform.position.z - Lex.position.z;
 			Assert.True(ahead > -12.5f);
 			Assert.Equal(ahead < 45, g.GetComponentInChildren<MeshRenderer>().enabled);
 		}
-		Assert.Contains(All("eth1"), g => g.transform.position.z > P.position.z);
+		Assert.Contains(All("eth1"), g => g.transform.position.z > Lex.position.z);
 		Assert.Contains(All("obs"), g => g.transform.position.z > 100);
 		Assert.Contains(All("coin"), g => g.transform.position.z > 100);
 	}
@@ -156,7 +156,7 @@ public class GameTests
 	{
 		Go();
 		if (hazard == "gap") Lay(0, 4, 1, 0);
-		Until(() => P.position.z > 76);
+		Until(() => Lex.position.z > 76);
 		if (hazard == "bar" || hazard == "roll") Put("obs", 3, 82);
 		if (hazard == "roll") Play.Cmd("key DownArrow 2");
 		Play.Cmd("frames " + frames);
@@ -170,16 +170,16 @@ public class GameTests
 		Until(() => !csCmn.startDemo);
 		csGame.runDis = 999.9;
 		Play.Cmd("frames 2");
-		float behind = P.position.z - Boss.position.z;
+		float behind = Lex.position.z - Boss.position.z;
 		for (int n = 1; n <= 2; n++) {
-			Put("obs", 1, P.position.z + 5);
+			Put("obs", 1, Lex.position.z + 5);
 			Play.Cmd("frames 30");
 			Assert.Equal(n, csGame.downCnt);
 			Assert.Equal(0, csGame.spdNo);
 		}
-		Assert.True(behind - (P.position.z - Boss.position.z) > 4);
+		Assert.True(behind - (Lex.position.z - Boss.position.z) > 4);
 		Assert.False(csCmn.dieFlg);
-		Put("obs", 0, P.position.z + 5);
+		Put("obs", 0, Lex.position.z + 5);
 		Play.Cmd("frames 30");
 		Assert.True(csCmn.dieFlg);
 	}
@@ -190,12 +190,12 @@ public class GameTests
 	public void TheBossLeapsAheadAndItsAttackEndsTheRunUnlessDodged(bool dodge)
 	{
 		Go();
-		((bool[,])F("mapF").GetValue(null))[csField.GetMapID(0, 3), 4] = true;
-		Assert.InRange(P.position.z - Boss.position.z, 8f, 9f);
+		((bool[,])FieldStatic("mapF").GetValue(null))[csField.GetMapID(0, 3), 4] = true;
+		Assert.InRange(Lex.position.z - Boss.position.z, 8f, 9f);
 		Until(() => Play.Drawn("imgCaution").Count > 0);
-		Assert.True(Boss.position.z - P.position.z > 15);
+		Assert.True(Boss.position.z - Lex.position.z > 15);
 		bool high = Play.Drawn("imgCaution")[0].rect.y < 400;
-		Until(() => Boss.position.z - P.position.z < (high ? 7 : 5));
+		Until(() => Boss.position.z - Lex.position.z < (high ? 7 : 5));
 		Assert.Equal(0f, Boss.position.y);
 		if (dodge) Play.Cmd(high ? "key DownArrow 2" : "key UpArrow 2");
 		Play.Cmd("frames 60");
@@ -207,12 +207,12 @@ public class GameTests
 	{
 		Go();
 		csCmn.nEther = 20;
-		Until(() => P.position.z > 21);
-		int orbs = All("eth1").Count(g => g.transform.position.z > P.position.z);
+		Until(() => Lex.position.z > 21);
+		int orbs = All("eth1").Count(g => g.transform.position.z > Lex.position.z);
 		Until(() => csCmn.nEther >= 30);
 		Play.Cmd("frames 2");
 		Assert.Contains(GUI.calls, c => c.name.StartsWith("imgEtherEff"));
-		Until(() => P.position.z > 99);
+		Until(() => Lex.position.z > 99);
 		Assert.Equal(20 + orbs, csCmn.nEther);
 		Assert.Equal(csCmn.nDistance + 100, csCmn.nScore);
 	}
@@ -222,7 +222,7 @@ public class GameTests
 	{
 		Go(720, 1280);
 		Until(() => !csCmn.startDemo);
-		GameObject coin = Put("coin", 1, P.position.z + 8);
+		GameObject coin = Put("coin", 1, Lex.position.z + 8);
 		Until(() => Play.Drawn("imgCoin9").Count > 0);
 		Vector2 at = csCamera.cam.WorldToScreenPoint(coin.transform.position);
 		csCmn.ConvInputGUI(ref at);
@@ -239,7 +239,7 @@ public class GameTests
 		Until(() => !csCmn.startDemo);
 		Play.Cmd("frames 30");
 		Transform cam = csCamera.cam.transform;
-		Assert.Equal(P.position.z - 3.75f, cam.position.z, 3);
+		Assert.Equal(Lex.position.z - 3.75f, cam.position.z, 3);
 		Assert.Equal(3.95f, cam.position.y, 3);
 		Assert.StartsWith("render/sec=", GUI.calls.First(c => c.kind == "label").name);
 		AudioSource feet = GameObject.Find("lex_run").audio;
@@ -252,10 +252,10 @@ public class GameTests
 		Play.Cmd("key DownArrow 2", "frames 8");
 		Assert.Equal(1f, cam.position.y, 3);
 		Play.Cmd("frames 50");
-		Put("obs", 1, P.position.z + 3);
+		Put("obs", 1, Lex.position.z + 3);
 		Until(() => csGame.downCnt == 1);
 		Play.Cmd("frames 2");
-		Assert.True(Mathf.Abs(cam.position.x - P.position.x) > 0.05f);
+		Assert.True(Mathf.Abs(cam.position.x - Lex.position.x) > 0.05f);
 	}
 
 	[Theory]
@@ -300,9 +300,9 @@ public class GameTests
 	public void PastTwentyFourCellsTheNextCellChangesTheStage()
 	{
 		Play.Start();
-		int[,] map = (int[,])F("mapN").GetValue(null);
+		int[,] map = (int[,])FieldStatic("mapN").GetValue(null);
 		for (int stg = 0; stg < 2; stg++) {
-			F("chipNum").SetValue(null, 25);
+			FieldStatic("chipNum").SetValue(null, 25);
 			csField.MakeMapCip(new Vector3(10, 0, 10), 0);
 			Assert.Equal(7 + stg * 10, map[csField.GetMapID(0, 2), 0]);
 			Assert.Equal(1 - stg, map[csField.GetMapID(0, 3), 0] / 10);
@@ -316,7 +316,7 @@ public class GameTests
 	{
 		Play.Start();
 		csField.MakeTutoMapCip(new Vector3(210, 0, 210), 5, left);
-		int[,] map = (int[,])F("mapN").GetValue(null);
+		int[,] map = (int[,])FieldStatic("mapN").GetValue(null);
 		Assert.Equal(left ? 270 : 90, map[csField.GetMapID(10 + 2 * side, 10), 1]);
 		Assert.Equal(left ? 5 : 3, csField.GetMapNo(csField.GetMapID(10 + 7 * side, 10)));
 		Assert.True(csField.IsTuto(csField.GetMapID(10 + 3 * side, 10)));

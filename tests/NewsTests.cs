@@ -8,9 +8,9 @@ public class NewsTests : IDisposable
 
 	static string Served()
 	{
-		string d = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(d, "stubs/news"))) d = Path.GetDirectoryName(d);
-		return Path.Combine(d, "stubs/news");
+		string dir = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "stubs/news"))) dir = Path.GetDirectoryName(dir);
+		return Path.Combine(dir, "stubs/news");
 	}
 
 	/// <summary>Serves a temp copy of stubs/news, its English news replaced by xml when given.</summary>
