@@ -47,7 +47,7 @@ private void OnGUI() {
 			int u = 51 * (loadC % 8);
 			// loadC cycles 0 to 14. Frames 0 to 7 use the row at v 36, and frames 8 to 14 use the
 			// row at v 0.
-			int v = 36 * (1 - (int)(loadC / 8));
+			int v = 36 * (1 - loadC / 8);
 			csCmn.DrawTexture( texLoad, 340f, 754f, 357f, 0f, 120f, 14f );
 			csCmn.DrawTexture( texLoad, 303f, 723f, u, v, 51f, 36f );
 			loadC = (loadC + 1) % 15;
