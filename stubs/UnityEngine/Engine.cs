@@ -84,7 +84,7 @@ namespace UnityEngine
 						string[] f = line.Split('\t');
 						if (f.Length != 3) continue;
 						string v = Uri.UnescapeDataString(f[2]);
-						data[Uri.UnescapeDataString(f[0])] = f[1] == "i" ? (object)int.Parse(v) : v;
+						data[Uri.UnescapeDataString(f[0])] = f[1] == "i" ? int.Parse(v) : v;
 					}
 				return data;
 			}

@@ -38,7 +38,7 @@ namespace UnityEngine
 			copy.transform.localPosition = position;
 			copy.transform.localRotation = rotation;
 			Player.AddTree(copy, true);
-			return original is GameObject ? copy : (Object)copy.components[src.components.IndexOf((Component)original)];
+			return original is GameObject ? copy : copy.components[src.components.IndexOf((Component)original)];
 		}
 		/// <summary>Takes effect at the end of the frame.</summary>
 		public static void Destroy(Object obj) { Player.destroyQueue.Add(obj); }
